@@ -1,0 +1,96 @@
+using Assets.Scripts.Types;
+using Newtonsoft.Json;
+using System;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+
+namespace Assets.Scripts {
+    [Serializable]
+    public class Utilities : IDisposable {
+        [Serializable]
+        public class PlayerLogoDictionary : SerializableDictionary<int, Img> { }
+        public PlayerLogoDictionary TeamLogos;
+        public Dictionary<string, Img> CountryLogos { get; private set; }
+
+        Vector2Int PlayerLogoSize = new Vector2Int(256, 256);
+        Vector2Int CountryLogoSize = new Vector2Int(128, 96);
+
+        public Utilities() {
+            this.TeamLogos = new PlayerLogoDictionary();
+            this.CountryLogos = new Dictionary<string, Img>();
+        }
+
+        ~Utilities() {
+            Dispose();
+        }
+
+        private int ConvertPNGFileNameToInt(string pngFileName) {
+            // Names that are not integers log an error and map to key 0.
+            if (int.TryParse(System.IO.Path.GetFileNameWithoutExtension(pngFileName), out int result)) {
+                return result;
+            } else {
+                Debug.LogError("Failed to convert PNG file name to int: " + pngFileName);
+                return 0;
+            }
+        }
+
+        public void LoadPlayerLogos() {
+            // A missing folder makes GetFiles throw.
+            string[] files = Directory.GetFiles($@"{GameManager.Instance.DataDir}\Data\Team_Logo\");
+
+            foreach (string logo in files) {
+                string extension = Path.GetExtension(logo);
+
+                // The extension match ignores case, and every other file is skipped.
+                if (extension.Equals(".png", StringComparison.OrdinalIgnoreCase)) {
+                    byte[] bytes = File.ReadAllBytes(logo);
+                    Img IMG = new Img(bytes, PlayerLogoSize);
+                    // Add throws on a repeated key. For example, "7.png" and "007.png" both give
+                    // 7, as do two non-numeric names.
+                    this.TeamLogos.Add(ConvertPNGFileNameToInt(Path.GetFileName(logo)), IMG);
+                }
+            }
+        }
+
+        public void LoadCountryLogos() {
+            string[] files = Directory.GetFiles($@"{GameManager.Instance.DataDir}\Data\Country\");
+
+            foreach (string logo in files) {
+                string extension = Path.GetExtension(logo);
+                if (extension.Equals(".png", StringComparison.OrdinalIgnoreCase)) {
+                    byte[] bytes = File.ReadAllBytes(logo);
+                    Img IMG = new Img(bytes, CountryLogoSize);
+                    // The key is the file name without its extension, compared case-sensitively.
+                    this.CountryLogos.Add(Path.GetFileNameWithoutExtension(logo), IMG);
+                }
+            }
+        }
+        public Settings GetSettingsConf() {
+            // Reads and parses the file on every call. A missing file throws.
+            return JsonConvert.DeserializeObject<Settings>(File.ReadAllText($@"{GameManager.Instance.DataDir}\Data\Conf\Settings.json"));
+        }
+
+        private void DisposePlayerLogos() {
+            foreach (var data in this.TeamLogos) {
+                data.Value.Dispose();
+            }
+
+            // Clearing after disposal means a second Dispose finds nothing to release.
+            this.TeamLogos.Clear();
+        }
+
+        private void DisposeCountryLogos() {
+            foreach (var data in this.CountryLogos) {
+                data.Value.Dispose();
+            }
+
+            this.CountryLogos.Clear();
+        }
+
+        public void Dispose() {
+            DisposePlayerLogos();
+            DisposeCountryLogos();
+        }
+    }
+}
