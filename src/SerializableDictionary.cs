@@ -150,3 +150,14 @@ public class SerializableDictionary<TKey, TValue, TValueStorage> :
         storage[i].data = value;
     }
 }
+
+/// <summary>
+/// Generic holder exposing a single data field.
+/// </summary>
+public static class SerializableDictionary
+{
+    public class Storage<T>
+    {
+        public T data;
+    }
+}

@@ -106,7 +106,7 @@ namespace Assets.Scripts {
                     // A killed player receives its last data, then is destroyed and removed, so
                     // later entries with that uId are ignored.
                     targetPlayer.Update_playerData(_playerData);
-                    if (_playerData.liveState == (int)LiveState.Killed) {
+                    if (_playerData.liveState == (int)LiveState.Dead) {
                         Destroy(targetPlayer.gameObject);
                         PlayersDictionary.Remove(_playerData.uId);
                     }

@@ -11,5 +11,11 @@ namespace Assets.Scripts.Types
         public int CircleIndex;
         public int Counter;
         public int MaxTime;
+
+        public enum EStatus
+        {
+            Open,
+            Close
+        }
     }
 }
