@@ -22,7 +22,7 @@ public class Login : MonoBehaviour
     [SerializeField] private string LoadSceneName;
 
     private string Error = "";
-    private const string EC_Server_URL = "https://app.tournament-portal.example";
+    [SerializeField] private string EC_Server_URL = "https://app.tournament-portal.example";
 
     private Task SendLoginRequest_Task;
     private bool SendLoginRequest_IsRunning = false;
