@@ -80,8 +80,8 @@ public class Player
             case RectTransform r: return "anchored " + r.anchoredPosition;
             case Text t: return $"text \"{t.text}\" {t.color}";
             case TMP_Text t: return $"text \"{t.text}\"";
-            case Image i: return $"image {i.sprite?.name} {i.color}";
-            case SpriteRenderer s: return $"sprite {s.sprite?.name} {s.color}";
+            case Image i: return $"image {Name(i.sprite)} {i.color}";
+            case SpriteRenderer s: return $"sprite {Name(s.sprite)} {s.color}";
             case InputField f: return $"input \"{f.text}\"";
             case CanvasGroup g: return "alpha " + g.alpha;
             case Camera cam: return "camera size " + cam.orthographicSize;
@@ -90,4 +90,6 @@ public class Player
             default: return null;
         }
     }
+
+    static string Name(Sprite sprite) => sprite == null ? "none" : sprite.name ?? $"{sprite.texture.width}x{sprite.texture.height}";
 }

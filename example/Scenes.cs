@@ -1,6 +1,9 @@
 using System;
 using System.IO;
 using System.Reflection;
+using Assets.Scripts;
+using Assets.Scripts.Types;
+using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Video;
@@ -26,7 +29,7 @@ public static class Scenes
         Application.dataPath = Path.Combine(root, "src", "Assets");
         Host.RegisterScene(0, Intro);
         Host.RegisterScene(1, Menu);
-        Host.RegisterScene(2, () => new GameObject("GameManager", typeof(GameManager)));
+        Host.RegisterScene(2, LiveMap);
         Host.RegisterScene(3, () => new GameObject("GameManager", typeof(GameManager)));
     }
 
@@ -65,5 +68,68 @@ public static class Scenes
         buttons.SetValue(Host.Set(Activator.CreateInstance(sceneButton), "button", Child("LiveMap_Btn", menu).AddComponent<Button>(), "SceneID", 2), 0);
         buttons.SetValue(Host.Set(Activator.CreateInstance(sceneButton), "button", Child("TeamBoard_Btn", menu).AddComponent<Button>(), "SceneID", 3), 1);
         Add<MainMenu>(menu, "sceneButtons", buttons);
+    }
+
+    static Sprite Blank(string name)
+    {
+        var sprite = Sprite.Create(new Texture2D(1, 1), new Rect(0f, 0f, 1f, 1f), new Vector2(0.5f, 0.5f), 1f);
+        sprite.name = name;
+        return sprite;
+    }
+
+    static Transform Zone(string name)
+    {
+        var zone = new GameObject(name);
+        zone.AddComponent<SpriteRenderer>().sprite = Blank(name);
+        return zone.transform;
+    }
+
+    static TELMEVEL_Handler Observer()
+    {
+        var handler = new GameObject("Observer").AddComponent<TELMEVEL_Handler>();
+        Add<GameManager>(new GameObject("GameManager"), "telmevel_handler", handler);
+        return handler;
+    }
+
+    /// <summary>
+    /// Game units run from 0 to ActualMapSize; on screen the map spans 2048 units, y down.
+    /// </summary>
+    public static void LiveMap()
+    {
+        TELMEVEL_Handler handler = Observer();
+        var map = new GameObject("Map");
+        map.transform.position = new Vector3(1024f, -1024f, 0f);
+        map.AddComponent<SpriteRenderer>().sprite = Blank("LargeMap");
+        var mapController = Add<MapController>(map, "Maps", new[]
+        {
+            new MapController.PubGMap { Map = Blank("LargeMap"), ActualMapSize = 816000f },
+            new MapController.PubGMap { Map = Blank("SmallMap"), ActualMapSize = 408000f }
+        });
+
+        var marker = new GameObject("Marker");
+        var nameBackground = Child("NameBG", marker);
+        nameBackground.AddComponent<SpriteRenderer>().sprite = Blank("NameBG");
+        var liveState = Child("LiveState", marker).AddComponent<SpriteRenderer>();
+        liveState.gameObject.SetActive(false);
+        Add<PlayerController>(marker,
+            "PlayerName_Text", Child("Name", marker).AddComponent<TextMeshPro>(),
+            "PlayerLogo", Child("Logo", marker).AddComponent<SpriteRenderer>(),
+            "TextBG", nameBackground.transform, "PlayerNameResizeRatio", 0.1f, "LiveStateLogo", liveState,
+            "DriveLogo", Blank("Drive"), "ParachuteLogo", Blank("Parachute"), "Knock", Blank("Knock"));
+        Host.Prefab(marker);
+
+        var canvas = new GameObject("Canvas", typeof(Canvas));
+        Add<TelemetryController>(new GameObject("Telemetry"),
+            "telmeVel_Handler", handler, "PlayerPrefab", marker, "mapController", mapController,
+            "SafeZone_Trans", Zone("SafeZone"), "DashedZone_Trans", Zone("DashedZone"), "BlueZone_Trans", Zone("BlueZone"),
+            "PlanePath", new GameObject("PlanePath").AddComponent<LineRenderer>(), "CircleArray", new CircleData[0],
+            "OffsetX", Child("OffsetX", canvas).AddComponent<InputField>(),
+            "OffsetY", Child("OffsetY", canvas).AddComponent<InputField>(),
+            "SizeOffset", Child("SizeOffset", canvas).AddComponent<InputField>());
+
+        var camera = new GameObject("Main Camera");
+        camera.transform.position = new Vector3(1024f, -1024f, -10f);
+        Add<Camera>(camera, "orthographicSize", 1024f);
+        Add<CameraController>(camera, "sensitivity", 0.05f, "zoomSpeed", 0.1f);
     }
 }

@@ -109,9 +109,10 @@ public class CameraController : MonoBehaviour
             yield return null;
         }
 
-        // Only the position is snapped. The size stays at its last interpolated value, just short
-        // of destination_zoom. With movementDuration 0, the loop is skipped.
+        // The loop stops just short of both targets, and is skipped with movementDuration 0, so
+        // both are snapped here.
         transform.position = destination;
+        cam.orthographicSize = destination_zoom;
         DisableMouse = false;
     }
 

@@ -91,21 +91,32 @@ namespace UnityEngine
 
     public class Transform : Component
     {
-        public Vector3 position;
+        public Vector3 localPosition;
         public Vector3 localScale = Vector3.one;
         [NonSerialized] Transform parentTransform;
         [NonSerialized] internal List<Transform> children = new List<Transform>();
 
+        /// <summary>
+        /// Offsets add up along the parents; there is no rotation.
+        /// </summary>
+        public Vector3 position
+        {
+            get => parentTransform == null ? localPosition : parentTransform.position + localPosition;
+            set => localPosition = parentTransform == null ? value : value - parentTransform.position;
+        }
+
         public Transform parent { get => parentTransform; set => SetParent(value); }
 
         /// <summary>
-        /// Positions are world positions, so the object stays where it is.
+        /// Keeps the world position, as Unity does by default.
         /// </summary>
         public void SetParent(Transform parent)
         {
+            Vector3 world = position;
             parentTransform?.children.Remove(this);
             parentTransform = parent;
             parent?.children.Add(this);
+            position = world;
         }
     }
 

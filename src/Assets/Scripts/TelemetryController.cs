@@ -66,6 +66,9 @@ namespace Assets.Scripts {
             this.utilities = new Utilities();
             this.utilities.LoadPlayerLogos();
             mapController.OnMapChanged += OnMapChanged;
+            OffsetX.onValueChanged.AddListener(OnOffSetXChanged);
+            OffsetY.onValueChanged.AddListener(OnOffSetYChanged);
+            SizeOffset.onValueChanged.AddListener(OnSizeOffsetChanged);
         }
 
         private void OnDestroy() {
