@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using Assets.Scripts;
+using Assets.Scripts.InGame;
 using Assets.Scripts.Types;
 using TMPro;
 using UnityEngine;
@@ -30,14 +32,14 @@ public static class Scenes
         Host.RegisterScene(0, Intro);
         Host.RegisterScene(1, Menu);
         Host.RegisterScene(2, LiveMap);
-        Host.RegisterScene(3, () => new GameObject("GameManager", typeof(GameManager)));
+        Host.RegisterScene(3, TeamBoard);
     }
 
     static T Add<T>(GameObject go, params object[] fields) where T : Component => Host.Set(go.AddComponent<T>(), fields);
 
-    static GameObject Child(string name, GameObject parent)
+    static GameObject Child(string name, GameObject parent, params Type[] components)
     {
-        var go = new GameObject(name);
+        var go = new GameObject(name, components);
         go.transform.SetParent(parent.transform);
         return go;
     }
@@ -131,5 +133,47 @@ public static class Scenes
         camera.transform.position = new Vector3(1024f, -1024f, -10f);
         Add<Camera>(camera, "orthographicSize", 1024f);
         Add<CameraController>(camera, "sensitivity", 0.05f, "zoomSpeed", 0.1f);
+    }
+
+    public static void TeamBoard()
+    {
+        TELMEVEL_Handler handler = Observer();
+        var canvas = new GameObject("Canvas", typeof(RectTransform), typeof(Canvas));
+        var board = Child("Board", canvas, typeof(RectTransform));
+        var header = Child("Header", board, typeof(RectTransform));
+        header.transform.position = new Vector3(0f, 400f, 0f);
+        header.AddComponent<Text>().text = "#  TEAM  PTS  ALIVE";
+
+        var slot = new GameObject("Slot", typeof(RectTransform), typeof(Image));
+        var status = new Image[4];
+        for (int i = 0; i < status.Length; i++)
+        {
+            status[i] = Child("Status" + (i + 1), slot).AddComponent<Image>();
+            status[i].gameObject.SetActive(false);
+        }
+        Add<SlotController>(slot,
+            "Rank", Child("Rank", slot).AddComponent<Text>(), "Logo", Child("Logo", slot).AddComponent<Image>(),
+            "TeamName", Child("TeamName", slot).AddComponent<Text>(), "PTS", Child("PTS", slot).AddComponent<Text>(),
+            "status", status, "Tint", Add<Image>(Child("Tint", slot), "color", new Color(1f, 1f, 1f, 0f)),
+            "BlueCircleFadeInColor", new Color(0.2f, 0.4f, 1f), "BlueCircleFadeOutColor", Color.white,
+            "BlueCircleTransitionDuration", 0.5f, "BlueCircleTintAlpha", 0.6f);
+        Host.Prefab(slot);
+
+        var popup = new GameObject("EliminationPopup", typeof(RectTransform));
+        Add<CanvasGroup>(popup, "alpha", 0f);
+        Add<Elimination>(popup,
+            "TeamName", Child("TeamName", popup).AddComponent<TextMeshProUGUI>(), "TeamLogo", Child("TeamLogo", popup).AddComponent<Image>(),
+            "Rank", Child("Rank", popup).AddComponent<TextMeshProUGUI>(), "Elims", Child("Elims", popup).AddComponent<TextMeshProUGUI>());
+        Host.Prefab(popup);
+
+        var deadAlive = Add<DeadAliveController>(board,
+            "Header", header.transform, "Footer", Child("Footer", board, typeof(RectTransform)).transform,
+            "SlotsParent", Child("Slots", board, typeof(RectTransform)).transform, "SlotPrefab", slot,
+            "ActiveSlots", new List<RectTransform>(), "AliveColor", new Color(0.2f, 0.8f, 0.2f), "KnockedColor", new Color(1f, 0.8f, 0f),
+            "EliminatedColor", new Color(0.8f, 0.1f, 0.1f), "TeamDeadColor", new Color(0.3f, 0.3f, 0.3f));
+        Add<InGameController>(new GameObject("InGame"), "telmeVel_Handler", handler, "DeadAliveController", deadAlive);
+        Add<PopupController>(canvas,
+            "canvas", canvas.GetComponent<Canvas>(), "EliminationPrefab", popup, "PopupDuration", 3f, "PopupTransitionTime", 0.5f,
+            "PopupStartPos", new Vector3(-600f, 0f, 0f), "PopupEndPos", new Vector3(0f, 0f, 0f), "EliminationPopupPos", new Vector3(0f, -300f, 0f));
     }
 }

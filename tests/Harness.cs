@@ -47,6 +47,12 @@ static class Harness
 
     public static T Find<T>(string name) => Host.Objects.First(o => o.name == name).GetComponent<T>();
 
+    /// <summary>
+    /// The component T on the active child NAME of the given object.
+    /// </summary>
+    public static T Part<T>(GameObject parent, string name) =>
+        Host.Objects.First(o => o.name == name && o.transform.parent == parent.transform).GetComponent<T>();
+
     public static string LocalPrefix()
     {
         var socket = new TcpListener(IPAddress.Loopback, 0);

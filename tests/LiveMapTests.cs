@@ -16,9 +16,6 @@ public class LiveMapTests
     static GameObject Marker(string name) =>
         Host.Objects.Where(o => o.name == "Name" && o.GetComponent<TextMeshPro>().text == name).Select(o => o.transform.parent.gameObject).FirstOrDefault();
 
-    static T Part<T>(GameObject marker, string name) =>
-        Host.Objects.First(o => o.name == name && o.transform.parent == marker.transform).GetComponent<T>();
-
     static bool At(Transform transform, float x, float y) =>
         Math.Abs(transform.position.x - x) < 0.01f && Math.Abs(transform.position.y - y) < 0.01f;
 

@@ -167,7 +167,7 @@ namespace UnityEngine
         internal void Step()
         {
             if (owner.destroyed) Host.coroutines.Remove(this);
-            if (owner.destroyed || !owner.gameObject.activeInHierarchy || Time.time < wakeAt || (operation != null && !operation.isDone))
+            if (!Host.coroutines.Contains(this) || !owner.gameObject.activeInHierarchy || Time.time < wakeAt || (operation != null && !operation.isDone))
                 return;
             operation = null;
             try
