@@ -46,8 +46,6 @@ sealed class Match : IDisposable
         else File.Move(file + ".new", file);
     }
 
-    public void Remove(string endpoint) => File.Delete(Path.Combine(folder, endpoint + ".json"));
-
     public void Dispose()
     {
         observer.Close();
