@@ -88,7 +88,7 @@ public static class Scenes
 
     static TELMEVEL_Handler Observer()
     {
-        var handler = new GameObject("Observer").AddComponent<TELMEVEL_Handler>();
+        var handler = Add<TELMEVEL_Handler>(new GameObject("Observer"), "gameGlobalInfo", new GameGlobalInfo { CircleArray = new List<CircleData>() });
         Add<GameManager>(new GameObject("GameManager"), "telmevel_handler", handler);
         return handler;
     }

@@ -29,7 +29,9 @@ public class LiveMapTests
         {
             using (var match = new Match())
             {
-                match.Circles(1, 7, (1f, 2f, 3f), (4f, 5f, 6f));
+                string observer = TELMEVEL_Handler.TELMEVEL_URL;
+                TELMEVEL_Handler.TELMEVEL_URL = LocalPrefix();
+                match.Circles(1, 7, (1f, 2f, 3f), (408000f, 204000f, 6f));
                 Load(2);
                 var handler = Find<TELMEVEL_Handler>("Observer");
                 TELMEVELPlayerData[] players = null;
@@ -37,9 +39,13 @@ public class LiveMapTests
                 GameGlobalInfo global = default;
                 handler.OnGetTotalPlayerListEvent += list => players = list;
                 handler.OnGetCircleAndGlobalInfoEvent += (g, c) => { global = g; circle = c; };
-                Assert.True(Until(() => circle != null && errors.ToString().Contains("HTTP Error")));
-                Assert.Equal(7, circle.Value.MaxTime);
+                Assert.True(Until(() => circle != null && errors.ToString().Contains(": Error: ")));
+                Assert.Empty(global.CircleArray);
+
+                TELMEVEL_Handler.TELMEVEL_URL = observer;
+                Assert.True(Until(() => circle.Value.MaxTime == 7 && errors.ToString().Contains("HTTP Error")));
                 Assert.Equal(6f, global.CircleArray[1].Size);
+                Assert.True(At(Find<Transform>("SafeZone"), 413000f * Unity, -209000f * Unity));
 
                 match.Players(Player(101, 1, 1000f, 2000f));
                 Assert.True(Until(() => players != null));
