@@ -57,7 +57,7 @@ public static class Scenes
         if (PortalUrl != null) Host.Set(canvas.GetComponent<Login>(), "EC_Server_URL", PortalUrl);
 
         var intro = new GameObject("IntroVideo");
-        Add<VideoPlayer>(intro, "frameCount", 180UL);
+        Add<VideoPlayer>(intro, "clipFrameCount", 180UL);
         Add<IntroVideo>(intro, "LoginCanvasGroup", group);
     }
 
@@ -132,7 +132,7 @@ public static class Scenes
         var camera = new GameObject("Main Camera");
         camera.transform.position = new Vector3(1024f, -1024f, -10f);
         Add<Camera>(camera, "orthographicSize", 1024f);
-        Add<CameraController>(camera, "sensitivity", 0.05f, "zoomSpeed", 0.1f);
+        Add<CameraController>(camera, "zoomSpeed", 0.1f);
     }
 
     public static void TeamBoard()

@@ -52,7 +52,9 @@ public class CameraController : MonoBehaviour
             Vector3 currentMousePosition = Input.mousePosition;
             // initialMousePosition is reset below every frame, so this is the movement since the
             // last frame, not since the press.
-            Vector3 mouseDelta = (currentMousePosition - initialMousePosition) * sensitivity * cam.orthographicSize * Time.deltaTime;
+            // The view is 2 * orthographicSize high, so at sensitivity 2 the camera moves as far as
+            // the mouse does on screen, at any frame rate.
+            Vector3 mouseDelta = (currentMousePosition - initialMousePosition) * sensitivity * cam.orthographicSize / Screen.height;
 
             // Per-axis, per-frame cap that also grows with zoom. Example: MaxMovementSpeed 1 and
             // size 50 allow at most 50 units.

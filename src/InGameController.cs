@@ -73,7 +73,7 @@ public class InGameController : MonoBehaviour
         telmeVel_Handler.OnGetTotalPlayerListEvent -= OnGetTotalPlayerList;
         telmeVel_Handler.OnGetCircleAndGlobalInfoEvent -= OnGetCircleAndGlobalInfo;
 
-        utilities.Dispose();
+        utilities?.Dispose();
     }
 
     void OnGetTotalPlayerList(TELMEVELPlayerData[] playerInfoList)

@@ -20,13 +20,14 @@ public class IntroVideo : MonoBehaviour
 
     IEnumerator ShowLogoVideoThenTransitionToLogin()
     {
-        // Starts the fade 50 frames before the logo video ends.
-        while(videoPlayer.frame <= (long)(videoPlayer.frameCount - 50))
+        // Starts the fade 50 frames before the logo video ends. The frame count is 0 until the
+        // video is prepared.
+        while(videoPlayer.frameCount == 0 || videoPlayer.frame <= (long)(videoPlayer.frameCount - 50))
         {
             yield return null;
         }
 
-        while (videoPlayer.targetCameraAlpha >= 0f)
+        while (videoPlayer.targetCameraAlpha > 0f)
         {
             // At FadeSpeed 5, the alpha drops from 1 to 0 in about 0.2 s.
             videoPlayer.targetCameraAlpha -= Time.deltaTime * FadeSpeed;

@@ -49,6 +49,7 @@ public class PlayerController : MonoBehaviour {
         UnityMapSize = telemetryController.UnityMapSize_;
 
         trans = transform;
+        startingPosition = destinationPosition = trans.position;
 
         PlayerName_Text.text = playerData.playerName;
 
@@ -128,9 +129,10 @@ public class PlayerController : MonoBehaviour {
         startingPosition.z = sortID;
         destinationPosition.z = sortID;
         if (elapsedTime <= MoveDeltaTime) {
+            // The step that passes MoveDeltaTime lands on the destination.
+            elapsedTime += Time.deltaTime;
             float percentageComplete = elapsedTime / MoveDeltaTime;
             trans.position = Vector3.Lerp(startingPosition, destinationPosition, percentageComplete);
-            elapsedTime += Time.deltaTime;
         }
     }
 

@@ -73,6 +73,11 @@ public class LiveMapTests
             Assert.Equal("Parachute", Part<SpriteRenderer>(Marker("P101"), "LiveState").sprite.name);
             Assert.Equal("Knock", Part<SpriteRenderer>(Marker("P201"), "LiveState").sprite.name);
 
+            match.Players(Player(101, 1, 408000f, 408000f, state: 2), Player(201, 2, 0f, 0f, state: 4));
+            Assert.True(Until(() => Marker("P101").transform.position.x > 512f));
+            for (int frame = 0; frame < 5; frame++) Host.Step(0.03f);
+            Assert.True(At(Marker("P101").transform, 1024f, -1024f));
+
             Camera.main.orthographicSize = 100f;
             Do("wait 0.05");
             Assert.Equal(10f, Marker("P101").transform.localScale.x, 3);
@@ -132,7 +137,7 @@ public class LiveMapTests
             Load(2);
             var camera = Find<Camera>("Main Camera");
             Do("drag 120 0");
-            Assert.Equal(1024f + 120f * 0.05f * 1024f * Player.FrameTime, camera.transform.position.x, 2);
+            Assert.Equal(1024f + 120f * 2048f / Screen.height, camera.transform.position.x, 2);
             Do("scroll 1");
             Assert.Equal(921.6f, camera.orthographicSize, 2);
             Do("scroll 20");
@@ -150,6 +155,7 @@ public class LiveMapTests
     [Fact]
     public void LogosLoadFromDataAndOtherFilesAreSkipped()
     {
+        Load(1);
         string root = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
         string logos = Path.Combine(root, "Data", "Team_Logo"), countries = Path.Combine(root, "Data", "Country");
         Directory.CreateDirectory(logos);
@@ -174,9 +180,11 @@ public class LiveMapTests
             Assert.Equal("XX", Assert.Single(utilities.CountryLogos).Key);
 
             File.WriteAllBytes(Path.Combine(logos, "logo.png"), png);
+            File.WriteAllBytes(Path.Combine(logos, "042.png"), png);
             Console.SetError(errors);
-            new Utilities().LoadPlayerLogos();
+            utilities.LoadPlayerLogos();
             Assert.Contains("logo.png", errors.ToString());
+            Assert.Equal(new[] { 0, 42 }, utilities.TeamLogos.Keys.OrderBy(k => k));
         }
         finally
         {

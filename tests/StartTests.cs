@@ -17,7 +17,7 @@ public class StartTests
         Assert.True(Until(() => video.targetCameraAlpha < 1f));
         Assert.True(video.frame > (long)video.frameCount - 50);
         Assert.True(Until(() => login.alpha >= 1f));
-        Assert.True(video.targetCameraAlpha < 0f);
+        Assert.Equal(0f, video.targetCameraAlpha);
         float shown = Time.time;
         Assert.True(Until(() => video == null));
         Assert.InRange(Time.time - shown, 0.95f, 1.1f);

@@ -110,6 +110,11 @@ namespace UnityEngine
         public static void LogError(object message) => Console.Error.WriteLine(message);
     }
 
+    public static class Screen
+    {
+        public static int height => 1080;
+    }
+
     public static class Application
     {
         public static string dataPath { get; set; }

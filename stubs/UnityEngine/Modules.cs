@@ -82,17 +82,21 @@ namespace TMPro
 namespace UnityEngine.Video
 {
     /// <summary>
-    /// Plays one frame a frame up to its last one.
+    /// Prepares its clip of clipFrameCount frames in its first frame (frameCount is 0 until then),
+    /// then plays one frame a frame up to its last one. The camera alpha stays within 0 and 1.
     /// </summary>
     public class VideoPlayer : Behaviour
     {
         public long frame;
-        public ulong frameCount;
-        public float targetCameraAlpha = 1f;
+        public ulong frameCount, clipFrameCount;
+        float alpha = 1f;
+
+        public float targetCameraAlpha { get => alpha; set => alpha = Mathf.Clamp01(value); }
 
         void Update()
         {
-            if (frame < (long)frameCount - 1) frame++;
+            if (frameCount == 0) frameCount = clipFrameCount;
+            else if (frame < (long)frameCount - 1) frame++;
         }
     }
 }

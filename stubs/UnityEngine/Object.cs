@@ -227,13 +227,14 @@ namespace UnityEngine
 
         /// <summary>
         /// One frame: Start, Update, coroutines, then what was destroyed goes and a requested
-        /// scene loads. Input holds what was set for this frame only.
+        /// scene loads. What was destroyed before the frame, as in Awake, gets no Start or Update.
+        /// Input holds what was set for this frame only.
         /// </summary>
         public static void Step(float deltaTime)
         {
             Time.deltaTime = deltaTime;
             Time.time += deltaTime;
-            var live = objects.Where(o => o.activeInHierarchy).SelectMany(o => o.components).ToList();
+            var live = objects.Where(o => o.activeInHierarchy && !doomed.Contains(o)).SelectMany(o => o.components).ToList();
             foreach (var component in live.Where(c => !c.started))
             {
                 component.started = true;

@@ -24,6 +24,7 @@ namespace Assets.Scripts {
             }
 
             is_disposed = true;
+            UnityEngine.GameObject.Destroy(sprite);
             UnityEngine.GameObject.Destroy(texture2D);
         }
 

@@ -74,6 +74,7 @@ namespace Assets.Scripts {
         private void OnDestroy() {
             telmeVel_Handler.OnGetTotalPlayerListEvent -= OnGetTotalPlayerList;
             telmeVel_Handler.OnGetCircleAndGlobalInfoEvent -= OnGetCircleAndGlobalInfo;
+            mapController.OnMapChanged -= OnMapChanged;
             utilities.Dispose();
         }
 
@@ -287,7 +288,7 @@ namespace Assets.Scripts {
 
             float elapsedTime = 0;
             // If MaxTime is 0 or less, the loop is skipped and the zone jumps straight to the safe
-            // position.
+            // position and size.
             while (elapsedTime < circleInfo.MaxTime) {
                 float percentageComplete = elapsedTime / circleInfo.MaxTime;
                 BlueZone_Trans.position = Vector3.Lerp(startingPosition, destinationPosition, percentageComplete);
@@ -300,6 +301,7 @@ namespace Assets.Scripts {
             }
 
             BlueZone_Trans.position = (destinationPosition);
+            BlueZone_Trans.localScale = new Vector3(destination_size, destination_size, 1f);
 
             // While this hold lasts, messages that arrive right after the shrink do not start it
             // again.

@@ -46,9 +46,14 @@ namespace Assets.Scripts {
                 if (extension.Equals(".png", StringComparison.OrdinalIgnoreCase)) {
                     byte[] bytes = File.ReadAllBytes(logo);
                     Img IMG = new Img(bytes, PlayerLogoSize);
-                    // Add throws on a repeated key. For example, "7.png" and "007.png" both give
-                    // 7, as do two non-numeric names.
-                    this.TeamLogos.Add(ConvertPNGFileNameToInt(Path.GetFileName(logo)), IMG);
+                    // A repeated key keeps the first logo. For example, "7.png" and "007.png" both
+                    // give 7, and two non-numeric names both give 0.
+                    int teamId = ConvertPNGFileNameToInt(Path.GetFileName(logo));
+                    if (this.TeamLogos.ContainsKey(teamId)) {
+                        IMG.Dispose();
+                    } else {
+                        this.TeamLogos.Add(teamId, IMG);
+                    }
                 }
             }
         }
@@ -61,8 +66,14 @@ namespace Assets.Scripts {
                 if (extension.Equals(".png", StringComparison.OrdinalIgnoreCase)) {
                     byte[] bytes = File.ReadAllBytes(logo);
                     Img IMG = new Img(bytes, CountryLogoSize);
-                    // The key is the file name without its extension, compared case-sensitively.
-                    this.CountryLogos.Add(Path.GetFileNameWithoutExtension(logo), IMG);
+                    // The key is the file name without its extension, compared case-sensitively. A
+                    // repeated key, such as "BR.png" and "BR.PNG", keeps the first logo.
+                    string code = Path.GetFileNameWithoutExtension(logo);
+                    if (this.CountryLogos.ContainsKey(code)) {
+                        IMG.Dispose();
+                    } else {
+                        this.CountryLogos.Add(code, IMG);
+                    }
                 }
             }
         }

@@ -48,6 +48,7 @@ namespace Assets.Scripts.InGame
 
         private void OnDestroy()
         {
+            inGameController.OnTeamsDataUpdatedEvent -= OnTeamsDataUpdatedEvent;
             inGameController.OnTeamEliminated -= OnTeamEliminated;
         }
 
