@@ -45,6 +45,19 @@ static class Harness
         return true;
     }
 
+    /// <summary>
+    /// What the action logs as errors.
+    /// </summary>
+    public static string Errors(Action action)
+    {
+        var errors = new StringWriter();
+        TextWriter stderr = Console.Error;
+        Console.SetError(errors);
+        try { action(); }
+        finally { Console.SetError(stderr); }
+        return errors.ToString();
+    }
+
     public static T Find<T>(string name) => Host.Objects.First(o => o.name == name).GetComponent<T>();
 
     /// <summary>

@@ -165,8 +165,6 @@ public class LiveMapTests
         File.WriteAllBytes(Path.Combine(logos, "notes.txt"), png);
         File.WriteAllBytes(Path.Combine(countries, "XX.PNG"), png);
         string dataPath = Application.dataPath;
-        var errors = new StringWriter();
-        TextWriter stderr = Console.Error;
         try
         {
             Application.dataPath = Path.Combine(root, "Assets");
@@ -181,14 +179,11 @@ public class LiveMapTests
 
             File.WriteAllBytes(Path.Combine(logos, "logo.png"), png);
             File.WriteAllBytes(Path.Combine(logos, "042.png"), png);
-            Console.SetError(errors);
-            utilities.LoadPlayerLogos();
-            Assert.Contains("logo.png", errors.ToString());
+            Assert.Contains("logo.png", Errors(utilities.LoadPlayerLogos));
             Assert.Equal(new[] { 0, 42 }, utilities.TeamLogos.Keys.OrderBy(k => k));
         }
         finally
         {
-            Console.SetError(stderr);
             Application.dataPath = dataPath;
             Load(1);
             Directory.Delete(root, true);

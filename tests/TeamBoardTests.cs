@@ -1,6 +1,4 @@
-using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Assets.Scripts.InGame.Types;
 using TMPro;
@@ -31,13 +29,7 @@ public class TeamBoardTests
             game.OnTeamLiveStateChanged += (s, team) => live[team.TeamId] = team;
             game.OnTeamRankChanged += (s, team) => ranks[team.TeamId] = team.Rank;
             Assert.True(Until(() => game.TeamsDictionary.Count == 3));
-            var errors = new StringWriter();
-            TextWriter stderr = Console.Error;
-            Console.SetError(errors);
-            UnityEngine.Object.Instantiate(game.gameObject);
-            Do("wait 0.05");
-            Console.SetError(stderr);
-            Assert.Equal("", errors.ToString());
+            Assert.Equal("", Errors(() => { Object.Instantiate(game.gameObject); Do("wait 0.05"); }));
             Assert.Equal("Blue Wolves", game.TeamsDictionary[2].Name);
             Assert.Equal("BWV", game.TeamsDictionary[2].SName);
 

@@ -44,16 +44,15 @@ namespace Assets.Scripts {
 
                 // The extension match ignores case, and every other file is skipped.
                 if (extension.Equals(".png", StringComparison.OrdinalIgnoreCase)) {
-                    byte[] bytes = File.ReadAllBytes(logo);
-                    Img IMG = new Img(bytes, PlayerLogoSize);
                     // A repeated key keeps the first logo. For example, "7.png" and "007.png" both
                     // give 7, and two non-numeric names both give 0.
                     int teamId = ConvertPNGFileNameToInt(Path.GetFileName(logo));
                     if (this.TeamLogos.ContainsKey(teamId)) {
-                        IMG.Dispose();
-                    } else {
-                        this.TeamLogos.Add(teamId, IMG);
+                        continue;
                     }
+                    byte[] bytes = File.ReadAllBytes(logo);
+                    Img IMG = new Img(bytes, PlayerLogoSize);
+                    this.TeamLogos.Add(teamId, IMG);
                 }
             }
         }
@@ -64,16 +63,15 @@ namespace Assets.Scripts {
             foreach (string logo in files) {
                 string extension = Path.GetExtension(logo);
                 if (extension.Equals(".png", StringComparison.OrdinalIgnoreCase)) {
-                    byte[] bytes = File.ReadAllBytes(logo);
-                    Img IMG = new Img(bytes, CountryLogoSize);
                     // The key is the file name without its extension, compared case-sensitively. A
                     // repeated key, such as "BR.png" and "BR.PNG", keeps the first logo.
                     string code = Path.GetFileNameWithoutExtension(logo);
                     if (this.CountryLogos.ContainsKey(code)) {
-                        IMG.Dispose();
-                    } else {
-                        this.CountryLogos.Add(code, IMG);
+                        continue;
                     }
+                    byte[] bytes = File.ReadAllBytes(logo);
+                    Img IMG = new Img(bytes, CountryLogoSize);
+                    this.CountryLogos.Add(code, IMG);
                 }
             }
         }
