@@ -196,8 +196,8 @@ public class InGameController : MonoBehaviour
             Elims += player.Value.killNum;
 
 
-            // If reading liveState throws, the player is counted as disconnected (6).
-            int liveState = 6;
+            // If reading liveState throws, the player is counted as disconnected.
+            int liveState = (int)LiveState.Disconnected;
             try
             {
                 liveState = player.Value.liveState;
@@ -206,18 +206,18 @@ public class InGameController : MonoBehaviour
             {
                 Debug.LogError("Error at Team: " + team.TeamId.ToString() + " player num: " + player.Value.uId.ToString());
             }
-            // 6 means disconnected, 5 dead, 4 knocked, and any other value alive. Only 5 counts
+            // Any state other than disconnected, dead or knocked counts as alive. Only Dead counts
             // toward elimination.
             switch (liveState)
             {
-                case 6:
+                case (int)LiveState.Disconnected:
                     Disconnected++;
                     break;
-                case 5:
+                case (int)LiveState.Dead:
                     Dead++;
                     EliminatedAmount++;
                     break;
-                case 4:
+                case (int)LiveState.DBNO:
                     Knocked++;
                     break;
                 default:
@@ -241,7 +241,7 @@ public class InGameController : MonoBehaviour
             OnTeamLiveStateChanged?.Invoke(this, team);
         }
 
-        // Elimination needs every player at state 5, so a disconnected player keeps the team in
+        // Elimination needs every player Dead, so a disconnected player keeps the team in
         // play. Handlers run before Eliminated is set.
         if (EliminatedAmount >= team.players_dictionary.Count)
         {
