@@ -143,9 +143,7 @@ public class InGameController : MonoBehaviour
         {
             if(_team.Eliminated == false)
             {
-                Team targetTeam = _team;
-                targetTeam = CalculateTeamStats(_team);
-                teamsDictionary[_team.TeamId] = targetTeam;
+                teamsDictionary[_team.TeamId] = CalculateTeamStats(_team);
             }
         }
 

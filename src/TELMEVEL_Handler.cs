@@ -115,8 +115,7 @@ public class TELMEVEL_Handler : MonoBehaviour
                     case UnityWebRequest.Result.Success:
                         Newtonsoft.Json.Linq.JObject jsonResponse = Newtonsoft.Json.Linq.JObject.Parse(webRequest.downloadHandler.text);
 
-                        Newtonsoft.Json.Linq.JArray jarray = (Newtonsoft.Json.Linq.JArray)jsonResponse["playerInfoList"];
-                        playerInfoList = jarray.ToObject<TELMEVELPlayerData[]>();
+                        playerInfoList = jsonResponse["playerInfoList"].ToObject<TELMEVELPlayerData[]>();
 
                         // Unlike circle info, listeners hear nothing when this request fails.
                         OnGetTotalPlayerListEvent?.Invoke(playerInfoList);

@@ -51,8 +51,7 @@ namespace Assets.Scripts {
                         continue;
                     }
                     byte[] bytes = File.ReadAllBytes(logo);
-                    Img IMG = new Img(bytes, PlayerLogoSize);
-                    this.TeamLogos.Add(teamId, IMG);
+                    this.TeamLogos.Add(teamId, new Img(bytes, PlayerLogoSize));
                 }
             }
         }
@@ -70,8 +69,7 @@ namespace Assets.Scripts {
                         continue;
                     }
                     byte[] bytes = File.ReadAllBytes(logo);
-                    Img IMG = new Img(bytes, CountryLogoSize);
-                    this.CountryLogos.Add(code, IMG);
+                    this.CountryLogos.Add(code, new Img(bytes, CountryLogoSize));
                 }
             }
         }
