@@ -181,11 +181,11 @@ namespace Assets.Scripts {
             // An empty list leaves IsPlayersInstantiated false, so the next list tries again.
             if (playerInfoList.Length != 0) {
                 foreach (TELMEVELPlayerData _playerData in playerInfoList) {
-                    var GO = Instantiate(PlayerPrefab).GetComponent<PlayerController>();
-                    GO.Update_playerData(_playerData);
+                    var playerController = Instantiate(PlayerPrefab).GetComponent<PlayerController>();
+                    playerController.Update_playerData(_playerData);
 
                     // A repeated uId makes Add throw, and players after it are not spawned.
-                    PlayersDictionary.Add(_playerData.uId, GO);
+                    PlayersDictionary.Add(_playerData.uId, playerController);
                 }
                 IsPlayersInstantiated = true;
             }

@@ -153,20 +153,20 @@ namespace Assets.Scripts.InGame
 
                 popupObject.UpdateData(teamData);
 
-                CanvasGroup image = PopupObject.GetComponent<CanvasGroup>();
+                CanvasGroup canvasGroup = PopupObject.GetComponent<CanvasGroup>();
 
                 // While this flag is set, OnTeamsDataUpdatedEvent starts no other elimination
                 // popup.
                 PlayFadeInOutRunning = true;
 
-                float startColor = 0f;
-                float endColor = 1f;
+                float startAlpha = 0f;
+                float endAlpha = 1f;
 
-                yield return FadeImage(image, startColor, endColor, PopupTransitionTime);
+                yield return FadeImage(canvasGroup, startAlpha, endAlpha, PopupTransitionTime);
 
                 yield return (new WaitForSeconds(PopupDuration));
 
-                yield return FadeImage(image, endColor, startColor, PopupTransitionTime);
+                yield return FadeImage(canvasGroup, endAlpha, startAlpha, PopupTransitionTime);
 
                 PlayFadeInOutRunning = false;
                 Destroy(PopupObject);

@@ -41,8 +41,8 @@ namespace Assets.Scripts.InGame
         [SerializeField]
         private Image Tint;
 
-        private bool IsOutSizeBlueCircleCoreActive = false;
-        private Coroutine OutSizeBlueCircleCore;
+        private bool IsOutsideBlueCircleCoreActive = false;
+        private Coroutine OutsideBlueCircleCore;
 
         public RectTransform rectTransform { get; private set; }
 
@@ -86,7 +86,7 @@ namespace Assets.Scripts.InGame
         {
             UpdatePoints(team.PTS);
 
-            CheckOutSizeBlueCircle(team);
+            CheckOutsideBlueCircle(team);
         }
 
         private void UpdatePoints(int points)
@@ -161,14 +161,14 @@ namespace Assets.Scripts.InGame
         }
 
         //called to play the outside bule circle animation
-        private IEnumerator OutSizeBlueCircleCoreFade()
+        private IEnumerator OutsideBlueCircleCoreFade()
         {
             // Alternates direction on each pass, with a 1 s pause between passes. The alpha stays
             // fixed at BlueCircleTintAlpha.
             bool isTransitioning = false;
             Color TintColor = Color.white;
 
-            while (IsOutSizeBlueCircleCoreActive)
+            while (IsOutsideBlueCircleCoreActive)
             {
                 float timeElapsed = 0f;
                 Color startColor = isTransitioning ? BlueCircleFadeInColor : BlueCircleFadeOutColor;
@@ -191,7 +191,7 @@ namespace Assets.Scripts.InGame
         }
 
         //check whether the player is outside the blue zone
-        private void CheckOutSizeBlueCircle(Types.Team team)
+        private void CheckOutsideBlueCircle(Types.Team team)
         {
             // An eliminated team is never re-tinted.
             if (IsTeamAlive == false) return;
@@ -215,18 +215,18 @@ namespace Assets.Scripts.InGame
         private void SetBlueZoneActive(bool isOutsideBlueZone)
         {
             // Starts only when the state changes, so repeated updates do not stack coroutines.
-            if (IsOutSizeBlueCircleCoreActive == false && isOutsideBlueZone == true)
+            if (IsOutsideBlueCircleCoreActive == false && isOutsideBlueZone == true)
             {
-                IsOutSizeBlueCircleCoreActive = true;
-                OutSizeBlueCircleCore = StartCoroutine(OutSizeBlueCircleCoreFade());
+                IsOutsideBlueCircleCoreActive = true;
+                OutsideBlueCircleCore = StartCoroutine(OutsideBlueCircleCoreFade());
                 return;
             }
 
-            if (IsOutSizeBlueCircleCoreActive == true && isOutsideBlueZone == false)
+            if (IsOutsideBlueCircleCoreActive == true && isOutsideBlueZone == false)
             {
-                IsOutSizeBlueCircleCoreActive = false;
-                if (OutSizeBlueCircleCore != null)
-                    StopCoroutine(OutSizeBlueCircleCore);
+                IsOutsideBlueCircleCoreActive = false;
+                if (OutsideBlueCircleCore != null)
+                    StopCoroutine(OutsideBlueCircleCore);
                 // Hides the tint by setting zero alpha.
                 Color color = Color.white;
                 color.a = 0;
